@@ -15,7 +15,7 @@ public class GoldKeyManager : MonoBehaviour {
 	private SquareManager[,] m_floorPool;
 	private Transform m_transform;
 	private M_GamePlay m_gamePlay;
-	private Collections m_Collections = Collections.Key_B;
+	private M_ItemColor m_Collections = M_ItemColor.Key_B;
 	private bool isCollected = false;
 	private float UnitScale = 160.0f;
 	private bool isSmall = false;
@@ -47,7 +47,7 @@ public class GoldKeyManager : MonoBehaviour {
 		m_Pos = m_pos;
 		isSmall = m_isSmall;
 		if (isSmall) {
-			m_Collections = Collections.Key_S;
+			m_Collections = M_ItemColor.Key_S;
 		}
 		// This reads the quaternion z component, not an angle in degrees; 0 and 1 both mean the
 		// key lies along the x axis.

@@ -1415,7 +1415,6 @@ public class MoveEffectManager : MonoBehaviour {
     }
     public void checkSquare(Vector2 m_pos, bool isScorched)
     {
-        isScorched = false;
         SquareManager m_SquareManager = FloorPool[Mathf.RoundToInt(m_pos.x), Mathf.RoundToInt(m_pos.y)];
         Quaternion m_Quaternion = Quaternion.Euler(0f, 180 * (M_Functions.RandomInt(2)), 0f);
         GameObject m_IceBreakEffect = null;
@@ -2192,7 +2191,7 @@ public class MoveEffectManager : MonoBehaviour {
             extrascale = 1.2f;
         }
         Vector2 m_position = new Vector2(Mathf.RoundToInt(m_pos.x) - 4, Mathf.RoundToInt(m_pos.y) - 4) * UnitScale;
-        MyDotweenAdd.FadeTo(m_item, 0f, time * 0.5f, Ease.OutSine);
+        MyDotweenAdd.FadeFrom(m_item, 0f, time * 0.5f, Ease.OutSine);
         // The item rises 80 units, or 96 for a pre-placed item, at z = -50, then settles. The
         // final z of row - 9 draws lower rows in front.
         m_item.transform.DOLocalMove(new Vector3(m_position.x, m_position.y + 80 * extrascale, -50), time * 0.5f).SetEase(Ease.OutSine);

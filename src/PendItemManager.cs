@@ -14,7 +14,7 @@ public class PendItemManager : MonoBehaviour {
 	private SquareManager[,] m_floorPool;
 	private Transform m_transform;
 	private M_GamePlay m_gamePlay;
-	private Collections m_Collections = Collections.Key_B;
+	private M_ItemColor m_Collections = M_ItemColor.Key_B;
 	private bool isCollected = false;
 	private float UnitScale = 160.0f;
 	private bool isSmall = false;

@@ -34,7 +34,7 @@ public class UIMovement : MonoBehaviour {
 		m_animationChips [2] = (AnimationClip)Resources.Load ("Animations/UI_MoveIn_ShopItems");
 		m_animationChips [3] = (AnimationClip)Resources.Load ("Animations/UI_MoveIn_Popup");
 		m_animationChips [4] = (AnimationClip)Resources.Load ("Animations/UI_MoveOut_Popup");
-		m_animationChips [5] = (AnimationClip)Resources.Load ("Animations/UI_MoveOut_Paper");
+		m_animationChips [5] = (AnimationClip)Resources.Load ("Animations/UI_MoveIn_Paper");
 
 	}
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// One shared instance of T.
+/// </summary>
+public static class Glb<T> where T : new()
+{
+    public static readonly T Inst = new T();
+}
