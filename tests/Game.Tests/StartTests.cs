@@ -1,16 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-public class StartTests
+public class StartTests : SceneTest
 {
     [Fact]
     public void LevelSceneLaysEightyOneCellsWithItems()
     {
         LevelScene scene = Scenes.Level();
-        Engine.Run(1f);
+        Run(1f);
         foreach (GameObject item in scene.Board.ItemPool) Assert.NotNull(item);
-        Assert.Empty(Engine.Errors);
     }
 }
