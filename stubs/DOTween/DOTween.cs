@@ -64,7 +64,7 @@ namespace DG.Tweening
             Begin();
             m_Elapsed += deltaTime;
             float t = m_Duration <= 0 ? 1 : Mathf.Clamp01(m_Elapsed / m_Duration);
-            m_Apply(m_Eased ? Value(t) : t);
+            m_Apply(t >= 1 || !m_Eased ? t : Value(t));
             if (t < 1) return;
             m_Killed = true;
             if (m_OnComplete != null) m_OnComplete();
@@ -124,7 +124,7 @@ namespace DG.Tweening
                     from = end;
                 }
             };
-            tween.m_Apply = t => set(lerp(from, to, t));
+            tween.m_Apply = t => set(t >= 1 ? to : lerp(from, to, t));
             return Add(tween);
         }
 
