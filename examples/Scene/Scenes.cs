@@ -247,7 +247,7 @@ public static class Scenes
             .Add(M_Functions.Tool_Mirror_Launch_Top, 1f, ("yuanjian_baozha", 0.5f))
             .Add(M_Functions.Tool_Hand_Launch_In, 0.5f)
             .Add(M_Functions.Tool_Hand_Move_In, 0.5f, ("yuanjian_F", 0.1f), ("yuanjian_Z", 0.4f))
-            .Add(M_Functions.Tool_Hand_Move_Out, 0.6f, ("yuanjian_DL", 0.2f), ("yuanjian_R", 0.4f));
+            .Add(M_Functions.Tool_Hand_Move_Out, 1f, ("yuanjian_DL", 0.3f), ("yuanjian_R", 0.8f));
     }
 
     private static GameObject Prefab(string name)
