@@ -14,7 +14,7 @@ public class M_Functions
     /// <summary>
     /// Levels on one map; there are eight maps.
     /// </summary>
-    public const int LevelsPerMap = 20;
+    private const int LevelsPerMap = 20;
 
     public const string Tool_Hammer_Launch = "Hammer_Launch";
     public const string Tool_FlyBroom_Launch = "FlyBroom_Launch";
