@@ -114,7 +114,7 @@ namespace UnityEngine
         /// <summary>A pointer click on the object reaches its click handlers.</summary>
         public static void Click(GameObject go)
         {
-            if (!go.activeInHierarchy) return;
+            if (go == null || !go.activeInHierarchy) return;
             foreach (IPointerClickHandler h in go.m_Components.OfType<IPointerClickHandler>().ToList())
                 Guard(() => h.OnPointerClick(new PointerEventData()));
         }
