@@ -17,7 +17,7 @@ public class BoardTests : SceneTest
     [InlineData(M_SquareState.Book2, false, true, false, false, false, false, false)]
     [InlineData(M_SquareState.SantaGift, false, true, false, false, false, false, false)]
     [InlineData(M_SquareState.MagicGrass, false, false, true, false, false, true, false)]
-    [InlineData(M_SquareState.Empty, true, true, false, false, false, false, false)]
+    [InlineData(M_SquareState.Empty, true, true, false, false, true, false, false)]
     public void SetStateSetsTheFlagsAndLayersOfEachState(M_SquareState state, bool empty, bool blocked, bool canMove,
         bool frozen, bool locked, bool lower, bool lower2)
     {
@@ -27,7 +27,7 @@ public class BoardTests : SceneTest
         square.setState(M_SquareState.Lock3);
         square.setState(state);
         Assert.Equal(new[] { empty, blocked, canMove, frozen, locked },
-            new[] { square.isEmpty, square.isBlocked, square.CanMove, square.isFrozen, square.isLock && state != M_SquareState.Empty });
+            new[] { square.isEmpty, square.isBlocked, square.CanMove, square.isFrozen, square.isLock });
         Assert.Equal(state != M_SquareState.Empty, square.gameObject.activeSelf);
         if (state == M_SquareState.Empty) return;
         Assert.Equal(new[] { false, lower, lower2 },

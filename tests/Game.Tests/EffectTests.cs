@@ -93,7 +93,7 @@ public class EffectTests : SceneTest
         GameObject[] left = scene.Board.ItemPool.Cast<GameObject>().ToArray();
         Run(2.5f);
         Assert.True(piece == null);
-        Assert.Equal(80, left.Count(item => item != null) + 1);
+        Assert.Equal(79, left.Count(item => item != null));
         Assert.Equal(79, scene.Board.ItemPool.Cast<GameObject>().Count(item => item != null));
         Assert.Equal(M_GameState.waitToCreateNew, scene.Board.m_gameState);
     }
