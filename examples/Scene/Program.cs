@@ -1,6 +1,7 @@
 // The start: `level` builds the level scene, runs it a few seconds and prints the board; `map`
 // builds the map scene with the prize wheel and prints what the wheel's panel shows.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -48,14 +49,20 @@ public static class Program
         }
     }
 
+    /// <summary>A slot turned -pos * 45 degrees sits at pos.</summary>
+    private static int Position(TableManager slot)
+    {
+        return Mathf.RoundToInt((360 - slot.transform.localRotation.eulerAngles.z) / 45) % 8;
+    }
+
     private static void PrintWheel(TurnTableManager wheel)
     {
         Transform panel = wheel.transform.Find("Scaler/Scaler");
         Console.WriteLine("Prize wheel (" + Application.loadedLevelName + "), slots clockwise from the top:");
-        foreach (TableManager slot in panel.Find("RewardTable/Tables").gameObject.GetComponentsInChildren<TableManager>())
+        TableManager[] slots = panel.Find("RewardTable/Tables").gameObject.GetComponentsInChildren<TableManager>();
+        foreach (TableManager slot in slots.OrderBy(Position))
         {
-            int position = Mathf.RoundToInt((360 - slot.transform.localRotation.eulerAngles.z) / 45) % 8;
-            Console.WriteLine("slot " + position + ": " + slot.m_RewardImage.sprite.name + (slot.m_RareMark.activeSelf ? " (rare)" : ""));
+            Console.WriteLine("slot " + Position(slot) + ": " + slot.m_RewardImage.sprite.name + (slot.m_RareMark.activeSelf ? " (rare)" : ""));
         }
         Transform button = panel.Find("RewardTable/Button");
         Console.WriteLine(button.Find("Text_Free").gameObject.activeSelf
