@@ -17,11 +17,9 @@ namespace DG.Tweening.Core
 
 namespace DG.Tweening.Plugins.Options
 {
-    /// <summary>How a path tween lays its curve through the waypoints.</summary>
+    /// <summary>How a path tween samples its curve through the waypoints.</summary>
     public struct PathOptions
     {
-        public PathType pathType;
-        public PathMode pathMode;
         /// <summary>Samples per segment used to move at an even speed along the curve.</summary>
         public int resolution;
     }
@@ -234,10 +232,10 @@ namespace DG.Tweening
             }, 1f, duration, (a, b, t) => a + (b - a) * t);
         }
 
-        /// <summary>Moves through the waypoints along a Catmull-Rom curve at an even speed.</summary>
+        /// <summary>Moves through the waypoints along a Catmull-Rom curve (the only path type) at an even speed.</summary>
         public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution)
         {
-            var options = new PathOptions { pathType = pathType, pathMode = pathMode, resolution = Math.Max(1, resolution) };
+            var options = new PathOptions { resolution = Math.Max(1, resolution) };
             List<Vector3> samples = Sample(path, options);
             var lengths = new float[samples.Count];
             for (int i = 1; i < samples.Count; i++) lengths[i] = lengths[i - 1] + (samples[i] - samples[i - 1]).magnitude;

@@ -197,14 +197,13 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    /// <summary>A running coroutine: a stack of nested enumerators and what it waits for.</summary>
+    /// <summary>A running coroutine and what it waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        internal IEnumerator m_Routine;
         internal double m_ResumeTime;
         internal bool m_EndOfFrame;
-        internal Coroutine m_WaitFor;
         internal int m_Frame;
         internal bool m_Done;
     }

@@ -86,8 +86,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours().ToList())
                 if (Runs(b)) Invoke(b, "Update");
             foreach (Coroutine co in s_Coroutines.ToList())
-                if (!co.m_Done && !co.m_EndOfFrame && co.m_Frame < Time.frameCount
-                    && (co.m_WaitFor == null || co.m_WaitFor.m_Done) && Time.s_Time >= co.m_ResumeTime - 1e-5)
+                if (!co.m_Done && !co.m_EndOfFrame && co.m_Frame < Time.frameCount && Time.s_Time >= co.m_ResumeTime - 1e-5)
                     Resume(co);
             foreach (Coroutine co in s_Coroutines.ToList())
                 if (!co.m_Done && co.m_EndOfFrame)
@@ -152,11 +151,7 @@ namespace UnityEngine
                         null, Type.EmptyTypes, null);
                 s_Methods[(b.GetType(), method)] = m;
             }
-            if (m != null)
-                Guard(() =>
-                {
-                    if (m.Invoke(b, null) is IEnumerator routine) StartCoroutine(b, routine);
-                });
+            if (m != null) Guard(() => m.Invoke(b, null));
         }
 
         internal static void Awake(Component c)
@@ -223,8 +218,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner };
-            co.m_Stack.Push(routine);
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             s_Coroutines.Add(co);
             Resume(co);
             return co;
@@ -236,45 +230,26 @@ namespace UnityEngine
                 if (ReferenceEquals(co.m_Owner, owner)) co.m_Done = true;
         }
 
-        /// <summary>Runs the coroutine to its next yield and records what it waits for.</summary>
+        /// <summary>Runs the coroutine to its next yield and records what it waits for: a time,
+        /// the end of the frame, or (anything else) the next frame.</summary>
         private static void Resume(Coroutine co)
         {
-            co.m_WaitFor = null;
-            while (co.m_Stack.Count > 0)
+            bool more;
+            try { more = co.m_Routine.MoveNext(); }
+            catch (Exception e)
             {
-                IEnumerator top = co.m_Stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e)
-                {
-                    LogException(e);
-                    break;
-                }
-                if (!more)
-                {
-                    co.m_Stack.Pop();
-                    continue;
-                }
-                co.m_Frame = Time.frameCount;
-                co.m_ResumeTime = Time.s_Time;
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        co.m_Stack.Push(nested);
-                        continue;
-                    case Coroutine other:
-                        co.m_WaitFor = other;
-                        break;
-                    case WaitForSeconds wait:
-                        co.m_ResumeTime = Time.s_Time + wait.m_Seconds;
-                        break;
-                    case WaitForEndOfFrame _:
-                        co.m_EndOfFrame = true;
-                        break;
-                }
+                LogException(e);
+                more = false;
+            }
+            if (!more)
+            {
+                co.m_Done = true;
                 return;
             }
-            co.m_Done = true;
+            co.m_Frame = Time.frameCount;
+            co.m_ResumeTime = Time.s_Time;
+            if (co.m_Routine.Current is WaitForSeconds wait) co.m_ResumeTime += wait.m_Seconds;
+            co.m_EndOfFrame = co.m_Routine.Current is WaitForEndOfFrame;
         }
     }
 }
