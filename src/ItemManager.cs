@@ -38,13 +38,9 @@ public class ItemManager : MonoBehaviour
     /// </summary>
     public void waitFlying(bool isFlying)
     {
-        if (isFlying && !M_GamePlay.Instance.flyItems.Contains(gameObject))
+        if (!M_GamePlay.Instance.flyItems.Contains(gameObject))
         {
             M_GamePlay.Instance.flyItems.Add(gameObject);
-        }
-        else if (!isFlying)
-        {
-            M_GamePlay.Instance.flyItems.Remove(gameObject);
         }
     }
 

@@ -29,7 +29,6 @@ public class PoolMaster : MonoBehaviour
 
     public Transform SpawnItem(PoolType type, Vector3 pos, Quaternion rot)
     {
-        m_Free.RemoveAll(t => t == null);
         Transform item = m_Free.Find(t => m_Types[t] == type);
         if (item != null)
         {
