@@ -184,6 +184,8 @@ public class BoardTests : SceneTest
         Assert.Equal(M_SquareState.Block2, scene.Board.FloorPool[4, 4].SquareState);
         Assert.Equal(M_SquareState.Normal, scene.Board.FloorPool[5, 4].SquareState);
         Assert.Null(scene.Board.ItemPool[5, 4]);
+        Hit(scene, 5, 4, 7);
+        Assert.Equal(M_SquareState.Normal, scene.Board.FloorPool[5, 4].SquareState);
         GameObject medium = scene.Board.ItemPool[4, 4];
         Assert.Equal("Stone_M", medium.transform.Find("Image").GetComponent<SpriteRenderer>().sprite.name);
         Run(1f);

@@ -306,4 +306,50 @@ public class EffectTests : SceneTest
         Assert.Equal(1f, item.GetComponentInChildren<SpriteRenderer>().color.a);
         Assert.Equal(1f, item.transform.localScale.y, 2);
     }
+
+    [Fact]
+    public void TheDragonAndSpecialItemsFlyToTheirGoalSlots()
+    {
+        LevelScene scene = Start(level => level.m_specailItemInGame = 2);
+        GameObject dragon = scene.Board.CreateFiveItem(new Vector2(1, 1));
+        scene.Effects.DragonCollect(dragon, 0.1f);
+        GameObject second = Special(scene, M_ItemColor.Color_specail_Pos2, 3), first = Special(scene, M_ItemColor.Color_specail_Pos1, 1);
+        scene.Effects.SpecialCollect(second, 0f);
+        scene.Effects.SpecialCollect(first, 0f);
+        Assert.Equal(0, scene.Level.m_specailItemInGame);
+        Run(1.5f);
+        Assert.True(dragon == null && first == null && second == null);
+        Assert.Equal(new[] { 2, 3, 0 }, scene.Head.m_Collected);
+        Assert.Equal(3, Engine.PlayedSounds.Count(s => s == "SpecialItemDrop_End"));
+    }
+
+    [Theory]
+    [InlineData(M_GameState.playing)]
+    [InlineData(M_GameState.justWait)]
+    public void AMagicBottleFliesNewItemsOfItsColourOntoFiveCellsWhilePlayIsIdle(M_GameState state)
+    {
+        LevelScene scene = Start(level => level.m_MagicBottleInGame = 1);
+        scene.Board.m_gameState = state;
+        GameObject bottle = Special(scene, M_ItemColor.Color_V + 100, 1);
+        GameObject[] before = scene.Board.ItemPool.Cast<GameObject>().ToArray();
+        scene.Effects.SpecialCollect(bottle, 0f);
+        Run(2f);
+        Assert.True(bottle == null);
+        Assert.Equal(0, scene.Level.m_MagicBottleInGame);
+        GameObject[] arrived = scene.Board.ItemPool.Cast<GameObject>().Where(item => !before.Contains(item)).ToArray();
+        Assert.Equal(state == M_GameState.playing ? 5 : 0, arrived.Length);
+        Assert.All(arrived, item => Assert.Equal(M_ItemColor.Color_V, item.GetComponent<ItemManager>().m_Color));
+        Assert.Equal(state == M_GameState.playing ? 0 : 1, scene.Level.m_PCLists.Count);
+    }
+
+    /// <summary>A special item of the board: a Spine item of the given colour and power.</summary>
+    private static GameObject Special(LevelScene scene, M_ItemColor color, int power)
+    {
+        GameObject item = Object.Instantiate(scene.Book, new Vector2(0, -480), Quaternion.identity) as GameObject;
+        ItemManager itemManager = item.GetComponent<ItemManager>();
+        itemManager.ItemType = M_ItemType.Specail;
+        itemManager.m_Color = color;
+        itemManager.m_Power = power;
+        return item;
+    }
 }
