@@ -135,12 +135,14 @@ public class EffectTests : SceneTest
         LevelScene scene = Start(level => level.m_BlessTarget = 4);
         GameObject bless = Paint(scene, 8, 8, M_ItemColor.Color_Y);
         bless.GetComponent<ItemManager>().m_Power = 2;
+        scene.Board.ItemPool[8, 8] = null;
         scene.Effects.tryCollectItem(bless, new Vector2(8, 8), 0f, 1);
         Run(0.5f);
-        Assert.DoesNotContain(scene.Board.ItemPool.Cast<GameObject>(), item => item.GetComponent<ItemManager>().m_Power > 1 && item != bless);
+        GameObject[] board = scene.Board.ItemPool.Cast<GameObject>().Where(item => item != null).ToArray();
+        Assert.DoesNotContain(board, item => item.GetComponent<ItemManager>().m_Power > 1);
         scene.Effects.CreateAndCollectItem(bless, new Vector2(8, 8), 2, 0f, 0);
         Run(1f);
-        GameObject[] blessed = scene.Board.ItemPool.Cast<GameObject>().Where(item => item != bless && item.GetComponent<ItemManager>().m_Power > 1).ToArray();
+        GameObject[] blessed = board.Where(item => item.GetComponent<ItemManager>().m_Power > 1).ToArray();
         Assert.Equal(3, blessed.Length);
         foreach (GameObject item in blessed)
         {
