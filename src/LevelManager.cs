@@ -4,8 +4,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The level's rules and goals. The level's data are its Inspector fields: the modes, the goal
-/// colours and targets, the bless colour, the item prefabs, the boss, the gold keys and the pending
-/// suns and clouds. Start lays the keys, suns, clouds and the boss out from them.
+/// colours and targets, the bless colour, the item prefabs, the squares' states, the boss, the
+/// gold keys and the pending suns and clouds. Start lays the keys, suns, clouds and the boss out
+/// from them.
 /// </summary>
 public class LevelManager : MonoBehaviour
 {
@@ -17,6 +18,10 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public GameObject[] m_Items;
     public bool isMod_Collect, isMod_Scorched, isModBoss;
+    /// <summary>
+    /// The state of each square, row by row from (0,0); empty means all Normal.
+    /// </summary>
+    public M_SquareState[] m_SquareStates = new M_SquareState[0];
 
     /// <summary>
     /// The goals of slots 1 to 3 and how many of each to collect.

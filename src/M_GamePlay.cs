@@ -25,7 +25,7 @@ public class M_GamePlay : MonoBehaviour
     public GameObject m_Square, m_Tool, m_FiveItem;
     public GameObject[] m_MultyItems;
     /// <summary>
-    /// [0] the stone, [1] the rope lock.
+    /// [0] the stone, [1] the rope lock, [2] the book, [3] the gift box.
     /// </summary>
     public GameObject[] m_Blocks;
 
@@ -59,10 +59,12 @@ public class M_GamePlay : MonoBehaviour
     }
 
     /// <summary>
-    /// Lays a Normal square and a random item on every cell.
+    /// Lays each square in the state of the level's layout, and its item: a stone, a book, a gift
+    /// box, a random item under a rope lock, nothing on a hole, else a random item.
     /// </summary>
     void Start()
     {
+        M_SquareState[] m_states = LevelManager.Instance.m_SquareStates;
         for (int x = 0; x < 9; x++)
         {
             for (int y = 0; y < 9; y++)
@@ -70,9 +72,39 @@ public class M_GamePlay : MonoBehaviour
                 GameObject m_square = Instantiate(m_Square, Vector2.zero, Quaternion.identity) as GameObject;
                 m_square.transform.parent = transform;
                 m_square.transform.localPosition = new Vector2((x - 4) * UnitScale, (y - 4) * UnitScale);
+                M_SquareState state = m_states.Length == 0 ? M_SquareState.Normal : m_states[y * 9 + x];
                 FloorPool[x, y] = m_square.GetComponent<SquareManager>();
-                FloorPool[x, y].setState(M_SquareState.Normal);
-                PutItem(LevelManager.Instance.RandomItem(), new Vector2(x, y));
+                FloorPool[x, y].setState(state);
+                switch (state)
+                {
+                    case M_SquareState.Block1:
+                    case M_SquareState.Block2:
+                    case M_SquareState.Block3:
+                        PutItem(m_Blocks[0], new Vector2(x, y)).GetComponent<StoneManager>().SetStone(state, true);
+                        break;
+                    case M_SquareState.Book1:
+                    case M_SquareState.Book2:
+                    case M_SquareState.Book3:
+                        PutItem(m_Blocks[2], new Vector2(x, y)).GetComponent<StoneManager>().SetStone(state, true);
+                        break;
+                    case M_SquareState.SantaGift:
+                        PutItem(m_Blocks[3], new Vector2(x, y));
+                        break;
+                    case M_SquareState.Lock1:
+                    case M_SquareState.Lock2:
+                    case M_SquareState.Lock3:
+                        PutItem(LevelManager.Instance.RandomItem(), new Vector2(x, y));
+                        GameObject m_rope = Instantiate(m_Blocks[1], m_square.transform.position, Quaternion.identity) as GameObject;
+                        m_rope.GetComponent<LockManager>().SetLock(state, true);
+                        m_rope.transform.parent = m_square.transform;
+                        break;
+                    default:
+                        if (state < M_SquareState.Empty)
+                        {
+                            PutItem(LevelManager.Instance.RandomItem(), new Vector2(x, y));
+                        }
+                        break;
+                }
             }
         }
     }

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using S = M_SquareState;
 
 public static class Program
 {
@@ -12,9 +13,10 @@ public static class Program
         string which = args.Length > 0 ? args[0] : "";
         if (which == "level")
         {
-            LevelScene scene = Scenes.Level();
+            LevelScene scene = Scenes.Level(ExampleLevel);
             Engine.Run(3f);
             PrintBoard(scene.Board);
+            PrintKeysAndSuns();
         }
         else if (which == "map")
         {
@@ -28,6 +30,29 @@ public static class Program
             return 2;
         }
         return Engine.Errors.Count == 0 ? 0 : 1;
+    }
+
+    /// <summary>
+    /// The level's data: ice of several layers, rope locks, stones, a book, a gift box, a
+    /// scorched square, a hole, a gold key over ice and a sun over four frozen cells.
+    /// </summary>
+    private static void ExampleLevel(LevelManager level)
+    {
+        level.isMod_Scorched = true;
+        level.m_SquareStates = new[]
+        {
+            S.Normal, S.Normal, S.Lock1, S.Lock2, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal,       // row 0
+            S.Normal, S.Block1, S.Normal, S.Normal, S.Normal, S.Book3, S.Normal, S.Block3, S.Normal,      // row 1
+            S.Normal, S.Normal, S.Normal, S.ScorchedPlace, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal,
+            S.Normal, S.Frozen3, S.Frozen4, S.Normal, S.Empty, S.Normal, S.SantaGift, S.Normal, S.Normal, // row 3
+            S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal,
+            S.Normal, S.Normal, S.Frozen2, S.Frozen2, S.Normal, S.Frozen1, S.Frozen1, S.Normal, S.Normal, // row 5
+            S.Normal, S.Normal, S.Frozen1, S.Frozen2, S.Normal, S.Frozen1, S.Frozen1, S.Normal, S.Normal,
+            S.Normal, S.Normal, S.Frozen1, S.Frozen1, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal,   // row 7
+            S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal, S.Normal,
+        };
+        level.m_KeyPlaces = new[] { new LevelManager.KeyPlace { m_Pos = new Vector2(2.5f, 6) } };
+        level.m_PendPoses = new[] { new Vector2(5, 5) };
     }
 
     private static void PrintBoard(M_GamePlay board)
@@ -44,9 +69,28 @@ public static class Program
                     ItemManager m = item.GetComponent<ItemManager>();
                     shown = m.m_Color + "/" + m.ItemType + "/" + m.m_Power;
                 }
-                Console.WriteLine("(" + x + "," + y + ") " + board.FloorPool[x, y].SquareState + ": " + shown);
+                string rope = board.FloorPool[x, y].transform.Find("Lock(Clone)") != null ? " under a rope" : "";
+                Console.WriteLine("(" + x + "," + y + ") " + board.FloorPool[x, y].SquareState + ": " + shown + rope);
             }
         }
+    }
+
+    /// <summary>The gold keys and suns, by the cell they are centred on.</summary>
+    private static void PrintKeysAndSuns()
+    {
+        foreach (GoldKeyManager key in UnityEngine.Object.FindObjectsOfType<GoldKeyManager>())
+        {
+            Console.WriteLine("gold key centred on " + Cell(key.transform));
+        }
+        foreach (PendItemManager sun in UnityEngine.Object.FindObjectsOfType<PendItemManager>())
+        {
+            Console.WriteLine("sun centred on " + Cell(sun.transform));
+        }
+    }
+
+    private static string Cell(Transform t)
+    {
+        return "(" + (t.position.x / 160 + 4) + "," + (t.position.y / 160 + 4) + ")";
     }
 
     /// <summary>A slot turned -pos * 45 degrees sits at pos.</summary>

@@ -113,7 +113,7 @@ public static class Scenes
             scene.Board.m_Tool = tool;
             scene.Board.m_FiveItem = dragon;
             scene.Board.m_MultyItems = new[] { lines };
-            scene.Board.m_Blocks = new[] { stone, rope };
+            scene.Board.m_Blocks = new[] { stone, rope, scene.Book, scene.Gift };
             scene.Effects = boardObject.AddComponent<MoveEffectManager>();
             scene.Effects.m_ItemDeadEffect = Pooled("ItemDeadEffect");
             scene.Effects.m_IceBreak = Pooled("IceBreak");
