@@ -265,8 +265,8 @@ public class M_GamePlay : MonoBehaviour
     }
 
     /// <summary>
-    /// The boss takes the 3x3 cells around LevelManager.m_bossPos; the cells beside them are where
-    /// it can be hit.
+    /// The boss takes the 3x3 cells around LevelManager.m_bossPos and the items off them; the cells
+    /// beside them are where it can be hit.
     /// </summary>
     public void setBossPos()
     {
@@ -284,6 +284,11 @@ public class M_GamePlay : MonoBehaviour
                 if (Mathf.Abs(dx) <= 1 && Mathf.Abs(dy) <= 1)
                 {
                     FloorPool[x, y].setBossPosition();
+                    if (ItemPool[x, y] != null)
+                    {
+                        Destroy(ItemPool[x, y]);
+                        ItemPool[x, y] = null;
+                    }
                 }
                 else if (Mathf.Abs(dx) <= 1 || Mathf.Abs(dy) <= 1)
                 {

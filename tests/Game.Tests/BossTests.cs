@@ -53,6 +53,20 @@ public class BossTests : SceneTest
         Assert.False(m_Scene.Board.FloorPool[2, 4].isBossHurtPosition);
     }
 
+    [Fact]
+    public void NoItemStaysOnTheBossCellsBeforeOrAfterItMoves()
+    {
+        BossLevel();
+        Assert.Equal(72, Object.FindObjectsOfType<ItemManager>().Length);
+        m_Scene.Level.LaunchBossSkill(true);
+        Run(0.1f);
+        for (int x = 3; x <= 5; x++)
+        {
+            for (int y = 1; y <= 7; y++) Assert.Equal(y == 4, m_Scene.Board.ItemPool[x, y] != null);
+        }
+        Assert.Equal(63, Object.FindObjectsOfType<ItemManager>().Length);
+    }
+
     [Theory]
     [InlineData(81, "ZJ_6")]
     [InlineData(101, "ZJ_5")]
