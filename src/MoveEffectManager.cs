@@ -1885,7 +1885,7 @@ public class MoveEffectManager : MonoBehaviour {
     {
         // Ice is hit even when the item is already gone. In that case the pending explosion count
         // is released without animating.
-        if (m_levelManager.isMod_Scorched && m_item.GetComponent<ItemManager>().m_Color == M_ItemColor.Color_B)
+        if (m_levelManager.isMod_Scorched && m_item != null && m_item.GetComponent<ItemManager>().m_Color == M_ItemColor.Color_B)
         {
             checkSquare(m_checkPos, true);
         }

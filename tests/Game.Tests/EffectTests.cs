@@ -241,6 +241,17 @@ public class EffectTests : SceneTest
     }
 
     [Fact]
+    public void ConvergingAGoneItemInAScorchedLevelStillHitsTheIce()
+    {
+        LevelScene scene = Start(level => level.isMod_Scorched = true);
+        scene.Board.FloorPool[3, 4].setState(M_SquareState.Frozen1);
+        scene.Board.explosionCount = 1;
+        scene.Effects.convergeTo(null, new Vector2(4, 4), new Vector2(3, 4), false, false);
+        Assert.Equal(M_SquareState.Normal, scene.Board.FloorPool[3, 4].SquareState);
+        Assert.Equal(0, scene.Board.explosionCount);
+    }
+
+    [Fact]
     public void ANewCrossItemIsRebuiltFromItsColourAndBouncesWhenItCannotDrop()
     {
         LevelScene scene = Start();
