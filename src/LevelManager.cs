@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 /// <summary>
 /// The level's rules and goals. The level's data are its Inspector fields: the modes, the goal
@@ -44,7 +43,7 @@ public class LevelManager : MonoBehaviour
     /// Queued new-item flights: each is { the target cells, the colour }.
     /// </summary>
     public ArrayList m_PCLists = new ArrayList();
-    private readonly List<StoneManager> m_SantaGifts = new List<StoneManager>();
+    private ArrayList m_SantaGifts = new ArrayList();
 
     /// <summary>
     /// A gold key: its centre (on half cells across its width), its size, and whether it lies
@@ -61,15 +60,15 @@ public class LevelManager : MonoBehaviour
     /// <summary>
     /// Keys still hidden under ice, and keys with a thawed cell.
     /// </summary>
-    public List<Vector2> m_KeyPoses = new List<Vector2>(), m_KeyVisablePoses = new List<Vector2>();
-    private readonly List<GoldKeyManager> m_GoldKeys = new List<GoldKeyManager>();
+    public ArrayList m_KeyPoses = new ArrayList(), m_KeyVisablePoses = new ArrayList();
+    private GoldKeyManager[] m_GoldKeys = new GoldKeyManager[0];
 
     /// <summary>
     /// Suns each take the 2x2 cells from their position up and right; clouds float over cells.
     /// </summary>
     public GameObject m_PendItem;
     public Vector2[] m_PendPoses = new Vector2[0], m_CloudPoses = new Vector2[0];
-    private readonly List<PendItemManager> m_PendItems = new List<PendItemManager>(), m_Clouds = new List<PendItemManager>();
+    private PendItemManager[] m_PendItems = new PendItemManager[0], m_Clouds = new PendItemManager[0];
 
     /// <summary>
     /// The boss: its prefab, its centre cell, the other places it may move to, its life (one
@@ -86,7 +85,7 @@ public class LevelManager : MonoBehaviour
     [HideInInspector]
     public bool IsBossDead;
     [HideInInspector]
-    public List<BloodManager> m_BossBloods = new List<BloodManager>();
+    public BloodManager[] m_BossBloods = new BloodManager[0];
 
     private M_GamePlay m_gamePlay;
 
@@ -99,31 +98,36 @@ public class LevelManager : MonoBehaviour
     {
         m_gamePlay = M_GamePlay.Instance;
         UpdateCollectPos();
-        foreach (KeyPlace m_place in m_KeyPlaces)
+        m_GoldKeys = new GoldKeyManager[m_KeyPlaces.Length];
+        for (int i = 0; i < m_KeyPlaces.Length; i++)
         {
+            KeyPlace m_place = m_KeyPlaces[i];
             GameObject m_key = Instantiate(m_GoldKey, CellPosition(m_place.m_Pos), Quaternion.Euler(0, 0, m_place.isTurned ? 90 : 0)) as GameObject;
-            m_GoldKeys.Add(m_key.GetComponent<GoldKeyManager>());
-            m_GoldKeys[m_GoldKeys.Count - 1].setKeyPosition(m_place.isSmall, m_place.m_Pos);
+            m_GoldKeys[i] = m_key.GetComponent<GoldKeyManager>();
+            m_GoldKeys[i].setKeyPosition(m_place.isSmall, m_place.m_Pos);
             m_KeyPoses.Add(m_place.m_Pos);
         }
-        foreach (Vector2 m_pos in m_PendPoses)
+        m_PendItems = new PendItemManager[m_PendPoses.Length];
+        for (int i = 0; i < m_PendPoses.Length; i++)
         {
-            m_PendItems.Add(NewPendItem(m_pos + Vector2.one * 0.5f));
-            m_PendItems[m_PendItems.Count - 1].setItemPosition(m_pos);
+            m_PendItems[i] = NewPendItem(m_PendPoses[i] + Vector2.one * 0.5f);
+            m_PendItems[i].setItemPosition(m_PendPoses[i]);
         }
-        foreach (Vector2 m_pos in m_CloudPoses)
+        m_Clouds = new PendItemManager[m_CloudPoses.Length];
+        for (int i = 0; i < m_CloudPoses.Length; i++)
         {
-            m_Clouds.Add(NewPendItem(m_pos));
-            m_Clouds[m_Clouds.Count - 1].setCloud();
+            m_Clouds[i] = NewPendItem(m_CloudPoses[i]);
+            m_Clouds[i].setCloud();
         }
         if (isModBoss)
         {
+            m_BossBloods = new BloodManager[m_BossLife];
             for (int i = 0; i < m_BossLife; i++)
             {
                 GameObject m_marker = Instantiate(m_BloodMarker, Vector2.zero, Quaternion.identity) as GameObject;
                 m_marker.transform.parent = m_UIHeadManager.transform;
                 m_marker.transform.localPosition = new Vector2(i * 60, 0);
-                m_BossBloods.Add(m_marker.GetComponent<BloodManager>());
+                m_BossBloods[i] = m_marker.GetComponent<BloodManager>();
                 m_BossBloods[i].SetSkillBlood(i < m_SkillBloodCount);
             }
             Instantiate(m_Boss, CellPosition(m_bossPos), Quaternion.identity);
@@ -248,22 +252,25 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void LaunchBossSkill(bool isChangePos)
     {
-        if (m_BossLife < m_BossBloods.Count)
+        if (m_BossLife < m_BossBloods.Length)
         {
             m_BossBloods[m_BossLife++].fillBlood();
         }
-        List<Vector2> m_places = new List<Vector2>(m_BossPlaces);
+        ArrayList m_places = new ArrayList(m_BossPlaces);
         m_places.Remove(m_bossPos);
         if (!isChangePos || m_places.Count == 0)
         {
             return;
         }
-        foreach (SquareManager m_square in m_gamePlay.FloorPool)
+        for (int x = 0; x < 9; x++)
         {
-            m_square.resetBossPosition();
-            m_square.resetBossHurtPosition();
+            for (int y = 0; y < 9; y++)
+            {
+                m_gamePlay.FloorPool[x, y].resetBossPosition();
+                m_gamePlay.FloorPool[x, y].resetBossHurtPosition();
+            }
         }
-        m_bossPos = m_places[Random.Range(0, m_places.Count)];
+        m_bossPos = (Vector2)m_places[Random.Range(0, m_places.Count)];
         m_bossManager.MovePosition(CellPosition(m_bossPos));
         m_gamePlay.setBossPos();
     }
@@ -273,22 +280,22 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void tryCollectGoldKeys()
     {
-        foreach (GoldKeyManager m_key in m_GoldKeys)
+        for (int i = 0; i < m_GoldKeys.Length; i++)
         {
-            if (m_key != null)
+            if (m_GoldKeys[i] != null)
             {
-                m_key.CheckFree();
+                m_GoldKeys[i].CheckFree();
             }
         }
-        foreach (PendItemManager m_item in m_PendItems)
+        for (int i = 0; i < m_PendItems.Length; i++)
         {
-            if (m_item != null && m_item.CheckFree())
+            if (m_PendItems[i] != null && m_PendItems[i].CheckFree())
             {
-                foreach (PendItemManager m_cloud in m_Clouds)
+                for (int j = 0; j < m_Clouds.Length; j++)
                 {
-                    if (m_cloud != null)
+                    if (m_Clouds[j] != null)
                     {
-                        m_cloud.EndAnimaiton(false);
+                        m_Clouds[j].EndAnimaiton(false);
                     }
                 }
             }
@@ -308,11 +315,11 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void PendingSpace()
     {
-        foreach (Vector2 m_pos in m_PendPoses)
+        for (int j = 0; j < m_PendPoses.Length; j++)
         {
             for (int i = 0; i < 4; i++)
             {
-                m_gamePlay.FloorPool[Mathf.RoundToInt(m_pos.x) + i % 2, Mathf.RoundToInt(m_pos.y) + i / 2].setState(M_SquareState.Frozen1);
+                m_gamePlay.FloorPool[Mathf.RoundToInt(m_PendPoses[j].x) + i % 2, Mathf.RoundToInt(m_PendPoses[j].y) + i / 2].setState(M_SquareState.Frozen1);
             }
         }
     }
@@ -342,7 +349,7 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void PositiveCreate_SantaGift()
     {
-        StoneManager m_gift = m_SantaGifts[0];
+        StoneManager m_gift = (StoneManager)m_SantaGifts[0];
         m_SantaGifts.RemoveAt(0);
         int color = Random.Range(1, m_Items.Length + 1);
         ArrayList m_poses = new ArrayList();
@@ -362,8 +369,9 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     public void TryDoPC()
     {
-        foreach (ArrayList m_pc in m_PCLists)
+        for (int i = 0; i < m_PCLists.Count; i++)
         {
+            ArrayList m_pc = (ArrayList)m_PCLists[i];
             MoveEffectManager.Instance.tryPC((ArrayList)m_pc[0], (int)m_pc[1]);
         }
         m_PCLists.Clear();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 using DG.Tweening;
 
 /// <summary>
@@ -31,7 +30,7 @@ public class M_GamePlay : MonoBehaviour
 
     public M_GameState m_gameState = M_GameState.playing;
     public M_Tool_Type m_tool_Type;
-    public List<GameObject> flyItems = new List<GameObject>();
+    public ArrayList flyItems = new ArrayList();
     public float gameoverWaitTime, waitTime;
     public bool isHarvest, isSquareMarchCheck, isCheckedPlaying, isChangeBless, isSwapItem;
     /// <summary>
@@ -235,7 +234,12 @@ public class M_GamePlay : MonoBehaviour
         M_ItemType type = m_item.GetComponent<ItemManager>().ItemType;
         if (type == M_ItemType.Stone || type == M_ItemType.Book || type == M_ItemType.SantaGift || type == M_ItemType.BombBox)
         {
-            MoveEffectManager.Instance.checkCleanBlock(new ArrayList { new ArrayList { new Vector2(x, y), (int)type } });
+            ArrayList m_pair = new ArrayList();
+            m_pair.Add(new Vector2(x, y));
+            m_pair.Add((int)type);
+            ArrayList m_pairs = new ArrayList();
+            m_pairs.Add(m_pair);
+            MoveEffectManager.Instance.checkCleanBlock(m_pairs);
         }
         else
         {
@@ -306,8 +310,9 @@ public class M_GamePlay : MonoBehaviour
     public void doMultyExplosion(ArrayList m_Cells)
     {
         ArrayList m_pairs = new ArrayList();
-        foreach (Vector2 m_cell in m_Cells)
+        for (int i = 0; i < m_Cells.Count; i++)
         {
+            Vector2 m_cell = (Vector2)m_Cells[i];
             int x = Mathf.RoundToInt(m_cell.x);
             int y = Mathf.RoundToInt(m_cell.y);
             GameObject m_item = ItemPool[x, y];
@@ -316,13 +321,22 @@ public class M_GamePlay : MonoBehaviour
                 ItemPool[x, y] = null;
                 MoveEffectManager.Instance.removeItem(m_item, m_cell);
             }
-            m_pairs.Add(new ArrayList { m_cell, ExplosionCount, 1 });
+            ArrayList m_pair = new ArrayList();
+            m_pair.Add(m_cell);
+            m_pair.Add(ExplosionCount);
+            m_pair.Add(1);
+            m_pairs.Add(m_pair);
         }
         MoveEffectManager.Instance.checkCleanBlock(m_pairs);
         MoveEffectManager.Instance.checkHurtBoss(m_pairs);
         if (m_Cells.Count > 0)
         {
-            MoveEffectManager.Instance.Explosion(new ArrayList { new M_Functions.MoveTerm { CenterPos = (Vector2)m_Cells[0], range = 2 } });
+            M_Functions.MoveTerm m_term = new M_Functions.MoveTerm();
+            m_term.CenterPos = (Vector2)m_Cells[0];
+            m_term.range = 2;
+            ArrayList m_terms = new ArrayList();
+            m_terms.Add(m_term);
+            MoveEffectManager.Instance.Explosion(m_terms);
         }
         explosionCount--;
         m_gameState = M_GameState.waitToCreateNew;
@@ -356,13 +370,14 @@ public class M_GamePlay : MonoBehaviour
     /// </summary>
     public Vector3[] GetMovePath2(int x, int y, bool isSlant)
     {
-        List<Vector3> m_path = new List<Vector3> { new Vector3((x - 4) * UnitScale, (y - 4) * UnitScale, y - 9) };
+        ArrayList m_path = new ArrayList();
+        m_path.Add(new Vector3((x - 4) * UnitScale, (y - 4) * UnitScale, y - 9));
         while (y > 0 && ItemPool[x, y - 1] == null && FloorPool[x, y - 1].CanMove)
         {
             y--;
             m_path.Add(new Vector3((x - 4) * UnitScale, (y - 4) * UnitScale, y - 9));
         }
-        return m_path.ToArray();
+        return (Vector3[])m_path.ToArray(typeof(Vector3));
     }
 
     /// <summary>

@@ -238,7 +238,7 @@ public class BoardTests : SceneTest
         Hit(scene, 7, 1, 9);
         Assert.Equal(M_SquareState.Normal, scene.Board.FloorPool[7, 1].SquareState);
         Assert.Null(scene.Board.ItemPool[7, 1]);
-        Assert.Contains(book, scene.Board.flyItems);
+        Assert.Contains(book, scene.Board.flyItems.ToArray());
         Run(2f);
         Assert.True(book == null);
         Assert.Equal(1, scene.Head.m_Collected[2]);

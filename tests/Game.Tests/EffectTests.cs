@@ -61,7 +61,7 @@ public class EffectTests : SceneTest
         first.GetComponent<ItemManager>().m_Power = 3;
         scene.Effects.removeItem(first, new Vector2(1, 1));
         Run(0.3f);
-        Assert.Contains(first, scene.Board.flyItems);
+        Assert.Contains(first, scene.Board.flyItems.ToArray());
         Assert.Equal(0, scene.Head.m_Collected[1]);
         Run(2f);
         Assert.True(first == null);

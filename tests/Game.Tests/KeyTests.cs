@@ -45,14 +45,14 @@ public class KeyTests : SceneTest
         LevelScene scene = KeyLevel();
         GoldKeyManager key = KeyAt(new Vector2(3.5f, 4));
         Thaw(scene, (3, 3));
-        Assert.Contains(new Vector2(3.5f, 4), scene.Level.m_KeyVisablePoses);
-        Assert.DoesNotContain(new Vector2(3.5f, 4), scene.Level.m_KeyPoses);
+        Assert.Contains(new Vector2(3.5f, 4), scene.Level.m_KeyVisablePoses.ToArray());
+        Assert.DoesNotContain(new Vector2(3.5f, 4), scene.Level.m_KeyPoses.ToArray());
         Assert.False(key.CheckFree());
         Thaw(scene, (4, 3), (3, 4), (4, 4), (3, 5));
         Run(0.5f);
-        Assert.DoesNotContain(key.gameObject, scene.Board.flyItems);
+        Assert.DoesNotContain(key.gameObject, scene.Board.flyItems.ToArray());
         Thaw(scene, (4, 5));
-        Assert.Contains(key.gameObject, scene.Board.flyItems);
+        Assert.Contains(key.gameObject, scene.Board.flyItems.ToArray());
         Assert.False(key.CheckFree());
         Run(0.6f);
         Assert.NotNull(key.transform.Find("KeyFind(Clone)"));
@@ -73,7 +73,7 @@ public class KeyTests : SceneTest
         Assert.Equal("BigKey", KeyAt(new Vector2(4, 7.5f)).GetComponent<SpriteRenderer>().sprite.name);
         Thaw(scene, (3, 7), (3, 8), (4, 7), (4, 8), (5, 7), (6, 1), (6, 2), (1, 1));
         Run(0.1f);
-        Assert.Equal(new[] { new Vector2(3.5f, 4) }, scene.Level.m_KeyPoses);
+        Assert.Equal(new object[] { new Vector2(3.5f, 4) }, scene.Level.m_KeyPoses.ToArray());
         Assert.Single(scene.Board.flyItems);
         Thaw(scene, (5, 8), (0, 1));
         Run(3.5f);
