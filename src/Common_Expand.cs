@@ -1,13 +1,12 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 /// <summary>
 /// Delayed calls run on a script's coroutines, and named time locks.
 /// </summary>
 public static class Common_Expand
 {
-    private static readonly Dictionary<string, float> s_LockTimes = new Dictionary<string, float>();
+    private static Hashtable s_LockTimes = new Hashtable();
 
     /// <summary>
     /// Runs the callback after the delay, on the host's coroutines, so it stops with the host.
@@ -29,8 +28,7 @@ public static class Common_Expand
     /// </summary>
     public static bool isTimeLock(string key, float seconds)
     {
-        float lockTime;
-        if (s_LockTimes.TryGetValue(key, out lockTime) && Time.time - lockTime < seconds)
+        if (s_LockTimes.ContainsKey(key) && Time.time - (float)s_LockTimes[key] < seconds)
         {
             return true;
         }

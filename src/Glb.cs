@@ -3,5 +3,5 @@
 /// </summary>
 public static class Glb<T> where T : new()
 {
-    public static readonly T Inst = new T();
+    public static T Inst = new T();
 }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using System.Collections.Generic;
+using System.Collections;
 
 /// <summary>
 /// The level scene's sounds: each is played by name from Resources/Sounds; a tagged one loops
@@ -10,7 +10,7 @@ public class LevelSounds : MonoBehaviour
     public static LevelSounds Instance;
 
     private AudioSource m_Source;
-    private readonly Dictionary<string, AudioSource> m_TagSources = new Dictionary<string, AudioSource>();
+    private Hashtable m_TagSources = new Hashtable();
 
     void Awake()
     {
@@ -34,9 +34,9 @@ public class LevelSounds : MonoBehaviour
 
     public void StopTagAudio(string tag)
     {
-        AudioSource source;
-        if (m_TagSources.TryGetValue(tag, out source))
+        if (m_TagSources.ContainsKey(tag))
         {
+            AudioSource source = (AudioSource)m_TagSources[tag];
             source.Stop();
             Destroy(source);
             m_TagSources.Remove(tag);

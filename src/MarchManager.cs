@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 /// <summary>
 /// Reads the board: standing lines, the cells a special item blasts, and targets for flying pieces,
@@ -13,7 +12,7 @@ public class MarchManager : MonoBehaviour
     /// <summary>
     /// What the Find methods give when no cell qualifies.
     /// </summary>
-    private static readonly Vector2 NoTarget = Vector2.one * 10000;
+    private Vector2 NoTarget = Vector2.one * 10000;
 
     void Awake()
     {
@@ -82,7 +81,7 @@ public class MarchManager : MonoBehaviour
             m_Cells.Add(new Vector2(x, y));
         }
         M_ItemType type = m_item.GetComponent<ItemManager>().ItemType;
-        List<Vector2> m_blast = new List<Vector2>();
+        ArrayList m_blast = new ArrayList();
         for (int i = 0; i < 9; i++)
         {
             if (type == M_ItemType.CrossMarch || type == M_ItemType.FourMarch_Row)
@@ -94,8 +93,9 @@ public class MarchManager : MonoBehaviour
                 m_blast.Add(new Vector2(x, i));
             }
         }
-        foreach (Vector2 m_cell in m_blast)
+        for (int i = 0; i < m_blast.Count; i++)
         {
+            Vector2 m_cell = (Vector2)m_blast[i];
             if (m_Cells.Contains(m_cell))
             {
                 continue;
@@ -132,7 +132,7 @@ public class MarchManager : MonoBehaviour
         {
             return M_GamePlay.Instance.m_BossCenter;
         }
-        return RandomCell((m_item, m_cell) => !isBless || m_item.m_Color <= M_ItemColor.Color_Y);
+        return RandomCell(null, 0, false, isBless);
     }
 
     /// <summary>
@@ -140,12 +140,15 @@ public class MarchManager : MonoBehaviour
     /// </summary>
     public Vector2 FindColorTarget(M_ItemColor color, ArrayList excluded, bool isOtherColor)
     {
-        return RandomCell((m_item, m_cell) => !excluded.Contains(m_cell) && (!isOtherColor || m_item.m_Color != color));
+        return RandomCell(excluded, color, isOtherColor, false);
     }
 
-    private Vector2 RandomCell(System.Func<ItemManager, Vector2, bool> accept)
+    /// <summary>
+    /// A random live Normal item that the Find methods' arguments accept.
+    /// </summary>
+    private Vector2 RandomCell(ArrayList excluded, M_ItemColor color, bool isOtherColor, bool isBless)
     {
-        List<Vector2> m_cells = new List<Vector2>();
+        ArrayList m_cells = new ArrayList();
         for (int x = 0; x < 9; x++)
         {
             for (int y = 0; y < 9; y++)
@@ -157,12 +160,14 @@ public class MarchManager : MonoBehaviour
                 }
                 ItemManager m_itemManager = m_item.GetComponent<ItemManager>();
                 if (m_itemManager.ItemType == M_ItemType.Normal && m_itemManager.AnimState < M_ItemAnimState.beCollected
-                    && accept(m_itemManager, new Vector2(x, y)))
+                    && (excluded == null || !excluded.Contains(new Vector2(x, y)))
+                    && (!isOtherColor || m_itemManager.m_Color != color)
+                    && (!isBless || m_itemManager.m_Color <= M_ItemColor.Color_Y))
                 {
                     m_cells.Add(new Vector2(x, y));
                 }
             }
         }
-        return m_cells.Count == 0 ? NoTarget : m_cells[Random.Range(0, m_cells.Count)];
+        return m_cells.Count == 0 ? NoTarget : (Vector2)m_cells[Random.Range(0, m_cells.Count)];
     }
 }

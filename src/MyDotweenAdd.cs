@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Collections.Generic;
 using DG.Tweening;
 
 /// <summary>
@@ -10,10 +9,7 @@ public static class MyDotweenAdd
 {
     public static void FadeTo(GameObject go, float alpha, float duration, Ease ease = Ease.Linear)
     {
-        foreach (KeyValuePair<System.Func<Color>, System.Action<Color>> colour in Colours(go))
-        {
-            Fade(colour, colour.Key().a, alpha, duration, ease);
-        }
+        Fade(go, alpha, false, duration, ease);
     }
 
     /// <summary>
@@ -21,39 +17,71 @@ public static class MyDotweenAdd
     /// </summary>
     public static void FadeFrom(GameObject go, float alpha, float duration, Ease ease = Ease.Linear)
     {
-        foreach (KeyValuePair<System.Func<Color>, System.Action<Color>> colour in Colours(go))
+        Fade(go, alpha, true, duration, ease);
+    }
+
+    private static void Fade(GameObject go, float alpha, bool isFrom, float duration, Ease ease)
+    {
+        SpriteRenderer[] m_sprites = go.GetComponentsInChildren<SpriteRenderer>(true);
+        for (int i = 0; i < m_sprites.Length; i++)
         {
-            Fade(colour, alpha, colour.Key().a, duration, ease);
+            FadePart(m_sprites[i], alpha, isFrom, duration, ease);
+        }
+        Graphic[] m_graphics = go.GetComponentsInChildren<Graphic>(true);
+        for (int i = 0; i < m_graphics.Length; i++)
+        {
+            FadePart(m_graphics[i], alpha, isFrom, duration, ease);
+        }
+        TextMesh[] m_texts = go.GetComponentsInChildren<TextMesh>(true);
+        for (int i = 0; i < m_texts.Length; i++)
+        {
+            FadePart(m_texts[i], alpha, isFrom, duration, ease);
         }
     }
 
-    private static void Fade(KeyValuePair<System.Func<Color>, System.Action<Color>> colour, float from, float to, float duration, Ease ease)
+    /// <summary>
+    /// The part jumps to its start alpha and tweens to the end one.
+    /// </summary>
+    private static void FadePart(Component m_part, float alpha, bool isFrom, float duration, Ease ease)
     {
-        float alpha = from;
-        System.Action<float> apply = a =>
+        float m_alpha = isFrom ? alpha : GetColor(m_part).a;
+        float m_end = isFrom ? GetColor(m_part).a : alpha;
+        SetAlpha(m_part, m_alpha);
+        DOTween.To(() => m_alpha, x =>
         {
-            alpha = a;
-            Color c = colour.Key();
-            c.a = a;
-            colour.Value(c);
-        };
-        apply(from);
-        DOTween.To(() => alpha, x => apply(x), to, duration).SetEase(ease);
+            m_alpha = x;
+            SetAlpha(m_part, x);
+        }, m_end, duration).SetEase(ease);
     }
 
-    private static IEnumerable<KeyValuePair<System.Func<Color>, System.Action<Color>>> Colours(GameObject go)
+    private static Color GetColor(Component m_part)
     {
-        foreach (SpriteRenderer r in go.GetComponentsInChildren<SpriteRenderer>(true))
+        if (m_part is SpriteRenderer)
         {
-            yield return new KeyValuePair<System.Func<Color>, System.Action<Color>>(() => r.color, c => r.color = c);
+            return ((SpriteRenderer)m_part).color;
         }
-        foreach (Graphic g in go.GetComponentsInChildren<Graphic>(true))
+        if (m_part is Graphic)
         {
-            yield return new KeyValuePair<System.Func<Color>, System.Action<Color>>(() => g.color, c => g.color = c);
+            return ((Graphic)m_part).color;
         }
-        foreach (TextMesh t in go.GetComponentsInChildren<TextMesh>(true))
+        return ((TextMesh)m_part).color;
+    }
+
+    private static void SetAlpha(Component m_part, float alpha)
+    {
+        Color m_color = GetColor(m_part);
+        m_color.a = alpha;
+        if (m_part is SpriteRenderer)
         {
-            yield return new KeyValuePair<System.Func<Color>, System.Action<Color>>(() => t.color, c => t.color = c);
+            ((SpriteRenderer)m_part).color = m_color;
+        }
+        else if (m_part is Graphic)
+        {
+            ((Graphic)m_part).color = m_color;
+        }
+        else
+        {
+            ((TextMesh)m_part).color = m_color;
         }
     }
 }

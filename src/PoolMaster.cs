@@ -1,5 +1,5 @@
 using UnityEngine;
-using System.Collections.Generic;
+using System.Collections;
 
 /// <summary>
 /// One pool of effects per PoolType, filled from the Inspector's prefabs. A despawned effect is
@@ -14,12 +14,23 @@ public class PoolMaster : MonoBehaviour
     /// </summary>
     public GameObject[] m_Prefabs;
 
-    private readonly Dictionary<Transform, PoolType> m_Types = new Dictionary<Transform, PoolType>();
-    private readonly List<Transform> m_Free = new List<Transform>();
+    /// <summary>
+    /// Indexed by PoolType: every effect made for the type, and those of them free to hand out.
+    /// </summary>
+    private ArrayList[] m_Made;
+    private ArrayList[] m_Free;
 
     void Awake()
     {
         instance = this;
+        int count = System.Enum.GetValues(typeof(PoolType)).Length;
+        m_Made = new ArrayList[count];
+        m_Free = new ArrayList[count];
+        for (int i = 0; i < count; i++)
+        {
+            m_Made[i] = new ArrayList();
+            m_Free[i] = new ArrayList();
+        }
     }
 
     public static PoolMaster GetInstance()
@@ -29,16 +40,17 @@ public class PoolMaster : MonoBehaviour
 
     public Transform SpawnItem(PoolType type, Vector3 pos, Quaternion rot)
     {
-        Transform item = m_Free.Find(t => m_Types[t] == type);
-        if (item != null)
+        Transform item;
+        if (m_Free[(int)type].Count > 0)
         {
-            m_Free.Remove(item);
+            item = (Transform)m_Free[(int)type][0];
+            m_Free[(int)type].RemoveAt(0);
         }
         else
         {
             item = ((GameObject)Instantiate(m_Prefabs[(int)type], pos, rot)).transform;
             item.parent = transform;
-            m_Types[item] = type;
+            m_Made[(int)type].Add(item);
         }
         item.position = pos;
         item.rotation = rot;
@@ -53,6 +65,12 @@ public class PoolMaster : MonoBehaviour
             return;
         }
         item.gameObject.SetActive(false);
-        m_Free.Add(item);
+        for (int i = 0; i < m_Made.Length; i++)
+        {
+            if (m_Made[i].Contains(item))
+            {
+                m_Free[i].Add(item);
+            }
+        }
     }
 }
