@@ -185,13 +185,7 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration,
-                (a, b, t) => Snap(Vector3.Lerp(a, b, t), snapping));
-        }
-
-        private static Vector3 Snap(Vector3 v, bool snapping)
-        {
-            return snapping ? new Vector3(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z)) : v;
+            return DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, Vector3.Lerp);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)

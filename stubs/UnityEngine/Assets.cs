@@ -121,14 +121,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying { get; private set; }
 
-        public void Play()
-        {
-            Engine.PlayedSounds.Add(clip.name);
-            isPlaying = loop;
-        }
-        public void Stop() { isPlaying = false; }
+        public void Play() { Engine.PlayedSounds.Add(clip.name); }
+        public void Stop() { }
         public void PlayOneShot(AudioClip oneShot) { Engine.PlayedSounds.Add(oneShot.name); }
     }
 
@@ -149,8 +144,6 @@ namespace UnityEngine
             {
                 case ".anim": asset = new AnimationClip(name); break;
                 case ".wav": asset = new AudioClip(name); break;
-                case ".png": asset = new Sprite(name); break;
-                default: asset = new Object { name = name }; break;
             }
             return s_Loaded[path] = asset;
         }

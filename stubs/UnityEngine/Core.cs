@@ -81,7 +81,6 @@ namespace UnityEngine
         internal bool m_DontDestroyOnLoad;
         private readonly Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
