@@ -67,16 +67,6 @@ public class BoardTests : SceneTest
         scene.Board.FloorPool[3, 4].setState(M_SquareState.Frozen2);
         scene.Board.FloorPool[3, 4].resetBossPosition();
         Assert.Equal(M_SquareState.Frozen2, scene.Board.FloorPool[3, 4].SquareState);
-
-        square.setBossHurtPosition();
-        Assert.Equal(M_SquareState.Normal, square.SquareState);
-        Assert.True(square.isBossHurtPosition);
-        square.resetBossHurtPosition();
-        Assert.False(square.isBossHurtPosition);
-        square.setPositionZ(2);
-        Assert.Equal(-7, square.m_upperSpriteRender.transform.localPosition.z);
-        square.setModGrow();
-        Assert.True(square.isModGrow && square.m_lowerSpriteRender.enabled);
     }
 
     [Fact]

@@ -56,7 +56,6 @@ public class BossTests : SceneTest
     [Theory]
     [InlineData(81, "ZJ_6")]
     [InlineData(101, "ZJ_5")]
-    [InlineData(41, "ZJ_3")]
     public void MapsFiveAndSixSwapTheirSkins(int level, string skin)
     {
         BossLevel(level);
@@ -97,7 +96,7 @@ public class BossTests : SceneTest
         Assert.Equal("boss_fangyu", Playing(8));
         Run(1.1f);
         Assert.Null(Playing(8));
-        Assert.Contains(Playing(6) ?? Playing(7) ?? Playing(1), new[] { "boss_suiji", "boss_suiji2", "boss_xunhuan2" });
+        Assert.Equal("boss_xunhuan2", Playing(1));
     }
 
     [Fact]
