@@ -61,14 +61,14 @@ public class LevelManager : MonoBehaviour
     /// Keys still hidden under ice, and keys with a thawed cell.
     /// </summary>
     public ArrayList m_KeyPoses = new ArrayList(), m_KeyVisablePoses = new ArrayList();
-    private GoldKeyManager[] m_GoldKeys = new GoldKeyManager[0];
+    private GoldKeyManager[] m_GoldKeys;
 
     /// <summary>
     /// Suns each take the 2x2 cells from their position up and right; clouds float over cells.
     /// </summary>
     public GameObject m_PendItem;
     public Vector2[] m_PendPoses = new Vector2[0], m_CloudPoses = new Vector2[0];
-    private PendItemManager[] m_PendItems = new PendItemManager[0], m_Clouds = new PendItemManager[0];
+    private PendItemManager[] m_PendItems, m_Clouds;
 
     /// <summary>
     /// The boss: its prefab, its centre cell, the other places it may move to, its life (one

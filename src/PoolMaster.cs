@@ -15,22 +15,13 @@ public class PoolMaster : MonoBehaviour
     public GameObject[] m_Prefabs;
 
     /// <summary>
-    /// Indexed by PoolType: every effect made for the type, and those of them free to hand out.
+    /// Every effect made, and the PoolType of each; a switched-off one is free to hand out.
     /// </summary>
-    private ArrayList[] m_Made;
-    private ArrayList[] m_Free;
+    private ArrayList m_Items = new ArrayList(), m_Types = new ArrayList();
 
     void Awake()
     {
         instance = this;
-        int count = System.Enum.GetValues(typeof(PoolType)).Length;
-        m_Made = new ArrayList[count];
-        m_Free = new ArrayList[count];
-        for (int i = 0; i < count; i++)
-        {
-            m_Made[i] = new ArrayList();
-            m_Free[i] = new ArrayList();
-        }
     }
 
     public static PoolMaster GetInstance()
@@ -40,17 +31,20 @@ public class PoolMaster : MonoBehaviour
 
     public Transform SpawnItem(PoolType type, Vector3 pos, Quaternion rot)
     {
-        Transform item;
-        if (m_Free[(int)type].Count > 0)
+        Transform item = null;
+        for (int i = 0; i < m_Items.Count && item == null; i++)
         {
-            item = (Transform)m_Free[(int)type][0];
-            m_Free[(int)type].RemoveAt(0);
+            if ((PoolType)m_Types[i] == type && !((Transform)m_Items[i]).gameObject.activeSelf)
+            {
+                item = (Transform)m_Items[i];
+            }
         }
-        else
+        if (item == null)
         {
             item = ((GameObject)Instantiate(m_Prefabs[(int)type], pos, rot)).transform;
             item.parent = transform;
-            m_Made[(int)type].Add(item);
+            m_Items.Add(item);
+            m_Types.Add(type);
         }
         item.position = pos;
         item.rotation = rot;
@@ -60,17 +54,6 @@ public class PoolMaster : MonoBehaviour
 
     public void DespawnItem(Transform item)
     {
-        if (!item.gameObject.activeSelf)
-        {
-            return;
-        }
         item.gameObject.SetActive(false);
-        for (int i = 0; i < m_Made.Length; i++)
-        {
-            if (m_Made[i].Contains(item))
-            {
-                m_Free[i].Add(item);
-            }
-        }
     }
 }

@@ -14,7 +14,7 @@ public class LevelScene
     public MoveEffectManager Effects;
     public LevelManager Level;
     public UIHeadManager Head;
-    public GameObject Book, Gift;
+    public GameObject Book;
 }
 
 public static class Scenes
@@ -51,7 +51,7 @@ public static class Scenes
             GameObject stone = Block("Stone", stones, M_ItemType.Stone, "shitou_xunhuan");
             scene.Book = Block("Book", stones, M_ItemType.Book, "shu_3_XH");
             scene.Book.GetComponent<ItemManager>().m_Color = M_ItemColor.Color_specail_Pos1;
-            scene.Gift = Block("Gift", stones, M_ItemType.SantaGift, "hezi_3_XH");
+            GameObject gift = Block("Gift", stones, M_ItemType.SantaGift, "hezi_3_XH");
 
             GameObject rope = Prefab("Lock");
             rope.AddComponent<LockManager>();
@@ -113,7 +113,7 @@ public static class Scenes
             scene.Board.m_Tool = tool;
             scene.Board.m_FiveItem = dragon;
             scene.Board.m_MultyItems = new[] { lines };
-            scene.Board.m_Blocks = new[] { stone, rope, scene.Book, scene.Gift };
+            scene.Board.m_Blocks = new[] { stone, rope, scene.Book, gift };
             scene.Effects = boardObject.AddComponent<MoveEffectManager>();
             scene.Effects.m_ItemDeadEffect = Pooled("ItemDeadEffect");
             scene.Effects.m_IceBreak = Pooled("IceBreak");

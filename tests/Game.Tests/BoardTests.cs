@@ -237,12 +237,11 @@ public class BoardTests : SceneTest
     [Fact]
     public void AnOpenedGiftBoxFliesNewItemsOntoTheBoard()
     {
-        LevelScene scene = Scenes.Level();
+        var states = new M_SquareState[81];
+        states[0] = M_SquareState.SantaGift;
+        LevelScene scene = Scenes.Level(level => level.m_SquareStates = states);
         Run(0.1f);
-        scene.Board.FloorPool[0, 0].setState(M_SquareState.SantaGift);
-        GameObject gift = Object.Instantiate(scene.Gift, new Vector2(-640, -640), Quaternion.identity) as GameObject;
-        Object.Destroy(scene.Board.ItemPool[0, 0]);
-        scene.Board.ItemPool[0, 0] = gift;
+        GameObject gift = scene.Board.ItemPool[0, 0];
         SkeletonAnimation skeleton = gift.transform.Find("Item").GetComponent<SkeletonAnimation>();
         GameObject[] before = scene.Board.ItemPool.Cast<GameObject>().ToArray();
         for (int i = 0; i < 3; i++)

@@ -97,7 +97,7 @@ public class ToolTests : SceneTest
     }
 
     [Fact]
-    public void TheMirrorShufflesTheBoard()
+    public void TheMirrorPlaysItsAnimationAndSoundAndIsSpent()
     {
         Aim(M_Tool_Type.ResetAllItems);
         Engine.MouseUp(m_Scene.Board.ItemPool[4, 4]);
