@@ -95,9 +95,9 @@ public class GoldKeyManager : MonoBehaviour {
 		bool isFrozening = false;
 		for (int i = 0; i < m_checkPositions.Count; i++) {
 			Vector2 m_pos = (Vector2)m_checkPositions[i];
-			// Check points sit on half cells, so RoundToInt picks the floor cell; a point outside
+			// Check points may sit on half cells, so FloorToInt picks the floor cell; a point outside
 			// the pool throws IndexOutOfRange.
-			if (m_floorPool[Mathf.RoundToInt(m_pos.x), Mathf.RoundToInt(m_pos.y)].isFrozen == false) {
+			if (m_floorPool[Mathf.FloorToInt(m_pos.x), Mathf.FloorToInt(m_pos.y)].isFrozen == false) {
 				isFree = true;
 			}
 			else {

@@ -46,8 +46,7 @@ public class LevelManager : MonoBehaviour
     private ArrayList m_SantaGifts = new ArrayList();
 
     /// <summary>
-    /// A gold key: its centre (on half cells across its width), its size, and whether it lies
-    /// turned a quarter.
+    /// A gold key: its centre, its size, and whether it lies turned a quarter.
     /// </summary>
     [System.Serializable]
     public class KeyPlace

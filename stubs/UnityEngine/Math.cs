@@ -143,6 +143,7 @@ namespace UnityEngine
 
         /// <summary>Halves round to the even number, as Unity documents (2.5 gives 2, 3.5 gives 4).</summary>
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Max(float a, float b) { return Math.Max(a, b); }

@@ -15,7 +15,7 @@ public class KeyTests : SceneTest
             {
                 new LevelManager.KeyPlace { m_Pos = new Vector2(3.5f, 4) },
                 new LevelManager.KeyPlace { m_Pos = new Vector2(4, 7.5f), isTurned = true },
-                new LevelManager.KeyPlace { m_Pos = new Vector2(6, 1.5f), isSmall = true },
+                new LevelManager.KeyPlace { m_Pos = new Vector2(6, 2), isSmall = true },
                 new LevelManager.KeyPlace { m_Pos = new Vector2(0.5f, 1), isSmall = true, isTurned = true },
             };
         });
@@ -69,13 +69,13 @@ public class KeyTests : SceneTest
     public void EachKindOfKeyChecksItsOwnCellsAndLandsOnItsGoal()
     {
         LevelScene scene = KeyLevel();
-        Assert.Equal("SmallKey", KeyAt(new Vector2(6, 1.5f)).GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("SmallKey", KeyAt(new Vector2(6, 2)).GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal("BigKey", KeyAt(new Vector2(4, 7.5f)).GetComponent<SpriteRenderer>().sprite.name);
-        Thaw(scene, (3, 7), (3, 8), (4, 7), (4, 8), (5, 7), (6, 1), (6, 2), (1, 1));
+        Thaw(scene, (3, 7), (3, 8), (4, 7), (4, 8), (5, 7), (6, 2), (1, 1));
         Run(0.1f);
         Assert.Equal(new object[] { new Vector2(3.5f, 4) }, scene.Level.m_KeyPoses.ToArray());
-        Assert.Single(scene.Board.flyItems);
-        Thaw(scene, (5, 8), (0, 1));
+        Assert.Empty(scene.Board.flyItems);
+        Thaw(scene, (5, 8), (0, 1), (6, 1));
         Run(3.5f);
         Assert.Equal(new[] { 1, 2, 0 }, scene.Head.m_Collected);
         Assert.Single(Object.FindObjectsOfType<GoldKeyManager>());
