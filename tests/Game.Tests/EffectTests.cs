@@ -257,7 +257,7 @@ public class EffectTests : SceneTest
         LevelScene scene = Start();
         GameObject cross = Paint(scene, 2, 2, M_ItemColor.Color_O);
         cross.GetComponent<ItemManager>().ItemType = M_ItemType.CrossMarch;
-        scene.Board.explosionCount = 2;
+        scene.Board.explosionCount = 1;
         scene.Effects.convergeTo(cross, new Vector2(2, 2), new Vector2(2, 2), true, false);
         Run(1.5f);
         GameObject rebuilt = scene.Board.ItemPool[2, 2];
