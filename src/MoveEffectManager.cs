@@ -2136,7 +2136,7 @@ public class MoveEffectManager : MonoBehaviour {
         // rises in front. item2 moves a quarter of the way toward item1.
         item1.transform.DOLocalMove(new Vector3((Pos1.x * 2 + Pos2.x * 3) / 5, (Pos1.y + Pos2.y * 3) / 4 + extraHight, Pos1.z - 10), time).SetEase(Ease.OutSine);
         item1.transform.DOScale(scale, time).SetEase(Ease.OutSine);
-        item2.transform.DOLocalMove(new Vector3((Pos1.x * 3 + Pos2.x) / 4, (Pos1.y * 3 + Pos2.y) / 4, item2.transform.localPosition.z), time).SetEase(Ease.OutSine);
+        item2.transform.DOLocalMove(new Vector3((Pos1.x + Pos2.x * 3) / 4, (Pos1.y + Pos2.y * 3) / 4, item2.transform.localPosition.z), time).SetEase(Ease.OutSine);
         Common_Expand.delayCall(this, () =>
         {
             item1.transform.DOLocalMove(new Vector3(Pos1.x, Pos1.y, Pos1.z), time).SetEase(Ease.InSine);
