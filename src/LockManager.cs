@@ -25,7 +25,7 @@ public class LockManager : MonoBehaviour {
 	/// exit finishing destroys the lock.
 	/// </summary>
 	void state_End (Spine.AnimationState state, int trackIndex) {
-		switch ((string)state.GetCurrent(trackIndex).ToString())
+		switch (state.GetCurrent(trackIndex).ToString())
 		{
 		case "shengzi_ruchang":
 			m_animation.state.SetAnimation (1, "shengzi_xunhuan", false);

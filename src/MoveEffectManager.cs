@@ -492,7 +492,7 @@ public class MoveEffectManager : MonoBehaviour {
         // then the target cell.
         Vector3[] paths = new Vector3[4];
         paths[0] = m_item.transform.localPosition;
-        paths[3] = (Vector3)(m_targetPos - Vector2.one * 4) * UnitScale;
+        paths[3] = (m_targetPos - Vector2.one * 4) * UnitScale;
         Vector3 m_posDev = paths[3] - paths[0];
         // The bulge lies 0.2 to 2 cells out on each axis, with its sign matched to the direction
         // of travel. At 160 per cell, that is 32 to 320 units.
@@ -1137,7 +1137,7 @@ public class MoveEffectManager : MonoBehaviour {
                 CollectItem(m_item, m_pos, waitTime, towards, index);
             }
         }
-        if (m_item.GetComponent<ItemManager>().m_Color == (M_ItemColor)(m_levelManager.m_CollegeCollection) && !m_gamePlay.isHarvest)
+        if (m_item.GetComponent<ItemManager>().m_Color == m_levelManager.m_CollegeCollection && !m_gamePlay.isHarvest)
         {
             CollectBlessItem(m_item.GetComponent<ItemManager>().m_Power);
         }
@@ -1172,7 +1172,7 @@ public class MoveEffectManager : MonoBehaviour {
                 CollectItem(tempItem, m_pos, waitTime * Random.Range(0.9f, 1.3f), towards, index);
             }
         }
-        if (m_itemPref.GetComponent<ItemManager>().m_Color == (M_ItemColor)(m_levelManager.m_CollegeCollection))
+        if (m_itemPref.GetComponent<ItemManager>().m_Color == m_levelManager.m_CollegeCollection)
         {
             for (int i = 0; i < Count; i++)
             {
@@ -1273,7 +1273,7 @@ public class MoveEffectManager : MonoBehaviour {
             curveIndex = Mathf.Max(curveIndex, 0);
             curveIndex = Mathf.Min(curveIndex, 8);
             m_item.transform.DOPath(paths, time, PathType.CatmullRom, PathMode.Full3D, 10).SetEase(m_CocllectCurves[curveIndex]);
-            m_item.transform.DOPunchRotation(new Vector3(0, 0, (float)(M_Functions.RandomInt(56) + 10) * towards1), time, 1, 1f);
+            m_item.transform.DOPunchRotation(new Vector3(0, 0, (M_Functions.RandomInt(56) + 10) * towards1), time, 1, 1f);
             m_item.transform.DOPunchScale(Vector3.one * 0.3f, time * 1.5f, 1, 1f);
             timer = 0;
             // The chained waits add up to 0.4 + 0.3 + 0.25 + 0.05 = 1.0 of the flight time, so the
@@ -2353,7 +2353,7 @@ public class MoveEffectManager : MonoBehaviour {
             m_ItemTransform.FindChild("Item").GetComponent<MeshRenderer>().sortingOrder = 250 + M_Functions.RandomInt(20);
             //旋转
             int Towards = M_Functions.RandomInt(2) * 2 - 1;
-            m_ItemTransform.DOPunchRotation(new Vector3(0, 0, (float)(-(M_Functions.RandomInt(56) + 10) * Towards)), flyTime * 0.5f, 1, 1f).OnComplete(() =>
+            m_ItemTransform.DOPunchRotation(new Vector3(0, 0, -(M_Functions.RandomInt(56) + 10) * Towards), flyTime * 0.5f, 1, 1f).OnComplete(() =>
             {
                 m_ItemTransform.DORotate(new Vector3(0, 0, 40), flyTime * 0.5f, RotateMode.Fast).SetEase(Ease.OutSine);
             });
@@ -2450,7 +2450,7 @@ public class MoveEffectManager : MonoBehaviour {
             m_ItemTransform.FindChild("Item").GetComponent<MeshRenderer>().sortingOrder = 250 + M_Functions.RandomInt(20);
             //旋转
             int Towards = M_Functions.RandomInt(2) * 2 - 1;
-            m_ItemTransform.DOPunchRotation(new Vector3(0, 0, (float)(-(M_Functions.RandomInt(56) + 10) * Towards)), flyTime * 0.5f, 1, 1f).OnComplete(() =>
+            m_ItemTransform.DOPunchRotation(new Vector3(0, 0, -(M_Functions.RandomInt(56) + 10) * Towards), flyTime * 0.5f, 1, 1f).OnComplete(() =>
             {
                 m_ItemTransform.DORotate(new Vector3(0, 0, 40), flyTime * 0.5f, RotateMode.Fast).SetEase(Ease.OutSine);
             });

@@ -222,7 +222,7 @@ public class StoneManager : MonoBehaviour {
 	/// completing destroys the stone.
 	/// </summary>
 	void state_Complete (Spine.AnimationState state, int trackIndex, int loopCount) {
-		switch ((string)state.GetCurrent(trackIndex).ToString())
+		switch (state.GetCurrent(trackIndex).ToString())
 		{
 		case "shitou_ruchang":
 			m_animation.state.SetAnimation (1, "shitou_xunhuan", false);

@@ -106,7 +106,7 @@ public class ToolAnimation : MonoBehaviour
         m_animation.state.Event += new Spine.AnimationState.EventDelegate(state_Event);
     }
 
-    void state_Event(Spine.AnimationState state, int trackIndex, global::Spine.Event e)
+    void state_Event(Spine.AnimationState state, int trackIndex, Spine.Event e)
     {
         switch (e.ToString())
         {
