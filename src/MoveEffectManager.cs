@@ -88,7 +88,6 @@ public class MoveEffectManager : MonoBehaviour {
                 // Turns the local position back into a grid index, for example (-480, 160) / 160 +
                 // 4 = (1, 5).
                 m_pos = m_stone.transform.localPosition / UnitScale + Vector3.one * 4;
-                m_pos = m_stone.transform.localPosition / UnitScale + Vector3.one * 4;
                 // A copy only returns to an empty cell, so it can never overwrite an item that
                 // dropped in meanwhile.
                 if (ItemPool[Mathf.RoundToInt(m_pos.x), Mathf.RoundToInt(m_pos.y)] == null)
@@ -328,9 +327,7 @@ public class MoveEffectManager : MonoBehaviour {
             // Moved 20 units toward the camera so the dying item draws in front of its neighbours.
             temp2.z -= 20;
             m_ItemTransform.localPosition = temp2;
-            Vector3 temp1 = m_ItemTransform.localScale;
-            temp1 = Vector3.one;
-            m_ItemTransform.localScale = temp1;
+            m_ItemTransform.localScale = Vector3.one;
 
             float time = 0;
             // A random 0 to 0.15 s delay staggers items removed in the same frame.
@@ -939,9 +936,7 @@ public class MoveEffectManager : MonoBehaviour {
         Vector3 temp2 = m_ItemTransform.localPosition;
         temp2.z -= 20;
         m_ItemTransform.localPosition = temp2;
-        Vector3 temp1 = m_ItemTransform.localScale;
-        temp1 = Vector3.one;
-        m_ItemTransform.localScale = temp1;
+        m_ItemTransform.localScale = Vector3.one;
         Common_Expand.delayCall(this, () =>
         {
             if (m_item != null)
@@ -2383,7 +2378,7 @@ public class MoveEffectManager : MonoBehaviour {
                     int count = 5;
                     // Five target cells are gathered. Each call gets the earlier picks so it can
                     // avoid them.
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < count; i++)
                     {
                         Vector2 tempPos = MarchManager.Instance.FindColorTarget(pcColor, temp, true);
                         temp.Add(tempPos);
@@ -2478,7 +2473,7 @@ public class MoveEffectManager : MonoBehaviour {
                     M_ItemColor pcColor = (M_ItemColor)(((int)m_item.GetComponent<ItemManager>().m_Color) - 100);
                     ArrayList temp = new ArrayList();
                     int count = 5;
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < count; i++)
                     {
                         Vector2 tempPos = MarchManager.Instance.FindColorTarget(pcColor, temp, true);
                         temp.Add(tempPos);
