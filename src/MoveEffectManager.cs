@@ -726,10 +726,10 @@ public class MoveEffectManager : MonoBehaviour {
                                 ArrayList m_CheckPoses = new ArrayList();
                                 ArrayList m_pair = new ArrayList();
                                 m_pair.Add(m_targetPos);
-                                // The second entry goes where checkCleanBlock reads a count.
-                                // Values above 6, except 13, skip the neighbour pass, so only this
-                                // cell is affected.
-                                m_pair.Add(7);
+                                // The second entry, the item type, goes where checkCleanBlock
+                                // reads a count. Values above 6, except 13, skip the neighbour
+                                // pass, so only this cell is affected.
+                                m_pair.Add((int)M_ItemType.Stone);
                                 m_CheckPoses.Add(m_pair);
                                 checkCleanBlock(m_CheckPoses);
                             }
@@ -738,7 +738,7 @@ public class MoveEffectManager : MonoBehaviour {
                                 ArrayList m_CheckPoses = new ArrayList();
                                 ArrayList m_pair = new ArrayList();
                                 m_pair.Add(m_targetPos);
-                                m_pair.Add(11);
+                                m_pair.Add((int)M_ItemType.BombBox);
                                 m_CheckPoses.Add(m_pair);
                                 checkCleanBlock(m_CheckPoses);
                             }
@@ -752,7 +752,7 @@ public class MoveEffectManager : MonoBehaviour {
                                 ArrayList m_CheckPoses = new ArrayList();
                                 ArrayList m_pair = new ArrayList();
                                 m_pair.Add(m_targetPos);
-                                m_pair.Add(9);
+                                m_pair.Add((int)M_ItemType.Book);
                                 m_CheckPoses.Add(m_pair);
                                 checkCleanBlock(m_CheckPoses);
                             }
@@ -766,7 +766,7 @@ public class MoveEffectManager : MonoBehaviour {
                                 ArrayList m_CheckPoses = new ArrayList();
                                 ArrayList m_pair = new ArrayList();
                                 m_pair.Add(m_targetPos);
-                                m_pair.Add(10);
+                                m_pair.Add((int)M_ItemType.SantaGift);
                                 m_CheckPoses.Add(m_pair);
                                 checkCleanBlock(m_CheckPoses);
                             }
